@@ -15,10 +15,10 @@ namespace Licensing
         private List<string> _approvedLicenseList = new List<string>();
         internal Dictionary<string, string> StoredValues = new Dictionary<string, string>();
         internal List<string> RevokedKeys = new List<string>();
-        private string _Pass1 = "";
-        private string _CName = "";
-        private string _Mod1 = "";
-        private string _UserName = "";
+        private string _LicenseOwner = "";
+        private string _LicensedProduct = "";
+        private string _LicenseEdition = "";
+        private string _SerialNumber = "";
         public string Note = "";
 
        #endregion
@@ -75,14 +75,14 @@ namespace Licensing
             {
                 // This is the value saved as the UserName attribute and set through
                 // SetSerialNumber.
-                return _UserName;
+                return _SerialNumber;
             }
             catch { return ""; }
         }
 
-        internal void SetSerialNumber(string _UserName)
+        internal void SetSerialNumber(string _SerialNumber)
         {
-            this._UserName = _UserName;
+            this._SerialNumber = _SerialNumber;
             Save();
         }
 
@@ -144,29 +144,29 @@ namespace Licensing
         /// Saves at once. The three property setters below do not save, so call Save or TrySave
         /// after them.
         /// </summary>
-        public void Configure(string _Owner, string _CmpName, string _SrNo)
+        public void Configure(string _Owner, string _Product, string _Edition)
         {
-            _Pass1 = _Owner;
-            _CName = _CmpName;
-            _Mod1 = _SrNo;
+            _LicenseOwner = _Owner;
+            _LicensedProduct = _Product;
+            _LicenseEdition = _Edition;
             Save();
         }
         public string LicenseOwner
         {
-            get { return _Pass1; }
-            set { _Pass1 = value; }
+            get { return _LicenseOwner; }
+            set { _LicenseOwner = value; }
         }
 
         public string LicensedProduct
         {
-            get { return _CName; }
-            set { _CName = value; }
+            get { return _LicensedProduct; }
+            set { _LicensedProduct = value; }
         }
 
         public string LicenseEdition
         {
-            get { return _Mod1; }
-            set { _Mod1 = value; }
+            get { return _LicenseEdition; }
+            set { _LicenseEdition = value; }
         }
 
        #endregion
@@ -183,12 +183,12 @@ namespace Licensing
             XmlElement root = doc.CreateElement("ApplicationConfig");
             XmlNode rootNode = doc.AppendChild(root);
 
-            root.SetAttribute("UserName", _UserName);
+            root.SetAttribute("UserName", _SerialNumber);
             // Note is stored under the attribute name UniqueID.
             root.SetAttribute("UniqueID", Note);
-            root.SetAttribute("Pass1", _Pass1);
-            root.SetAttribute("CName", _CName);
-            root.SetAttribute("Mod1", _Mod1);
+            root.SetAttribute("Pass1", _LicenseOwner);
+            root.SetAttribute("CName", _LicensedProduct);
+            root.SetAttribute("Mod1", _LicenseEdition);
 
             XmlElement nodeElement;
 
@@ -210,13 +210,13 @@ namespace Licensing
             nodeElement = doc.CreateElement("ApprovedLicenseList");
             XmlNode _ApprovedLicenseListGroup = root.AppendChild(nodeElement);
 
-            foreach (string licenseNumbers in _approvedLicenseList)
+            foreach (string licenseNumber in _approvedLicenseList)
             {
                 nodeElement = doc.CreateElement("License");
 
                 XmlNode _ApprovedLicenseNode = _ApprovedLicenseListGroup.AppendChild(nodeElement);
 
-                nodeElement.SetAttribute("Name", licenseNumbers);
+                nodeElement.SetAttribute("Name", licenseNumber);
             }
 
             //ApprovedModuleList Group
@@ -225,13 +225,13 @@ namespace Licensing
             // back. Renaming one side loses them on the next load.
             XmlNode _ApprovedModuleListGroup = root.AppendChild(nodeElement);
 
-            foreach (string moduleID in RevokedKeys)
+            foreach (string revokedKey in RevokedKeys)
             {
                 nodeElement = doc.CreateElement("Module");
 
                 XmlNode _ApprovedModuleNode = _ApprovedModuleListGroup.AppendChild(nodeElement);
 
-                nodeElement.SetAttribute("Name", moduleID);
+                nodeElement.SetAttribute("Name", revokedKey);
             }
 
             doc.Save(GetStorePath());
@@ -250,17 +250,17 @@ namespace Licensing
             // Save.
             XmlElement root = (XmlElement)doc.FirstChild;
 
-            this._UserName = root.GetAttribute("UserName");
+            this._SerialNumber = root.GetAttribute("UserName");
             this.Note = root.GetAttribute("UniqueID");
-            this._Pass1 = root.GetAttribute("Pass1");
-            this._CName = root.GetAttribute("CName");
-            this._Mod1 = root.GetAttribute("Mod1");
+            this._LicenseOwner = root.GetAttribute("Pass1");
+            this._LicensedProduct = root.GetAttribute("CName");
+            this._LicenseEdition = root.GetAttribute("Mod1");
 
             //CompanyNameList Group
-            XmlElement _CompanyNameListGroup = (XmlElement)root.SelectSingleNode("CompanyNameList");
-            if (_CompanyNameListGroup != null)
+            XmlElement _ListGroup = (XmlElement)root.SelectSingleNode("CompanyNameList");
+            if (_ListGroup != null)
             {
-                foreach (XmlElement _CompanyNameNode in _CompanyNameListGroup.SelectNodes("CompanyName"))
+                foreach (XmlElement _CompanyNameNode in _ListGroup.SelectNodes("CompanyName"))
                 {
                     // A duplicate Name in the file makes Add throw, which aborts loading and the
                     // constructor.
@@ -269,24 +269,24 @@ namespace Licensing
             }
 
             //ApprovedLicenseList Group
-            _CompanyNameListGroup = (XmlElement)root.SelectSingleNode("ApprovedLicenseList");
-            if (_CompanyNameListGroup != null)
+            _ListGroup = (XmlElement)root.SelectSingleNode("ApprovedLicenseList");
+            if (_ListGroup != null)
             {
-                foreach (XmlElement _CompanyNameNode in _CompanyNameListGroup.SelectNodes("License"))
+                foreach (XmlElement _LicenseNode in _ListGroup.SelectNodes("License"))
                 {
                     // Loaded keys are kept as written, without upper-casing.
-                    _approvedLicenseList.Add(_CompanyNameNode.GetAttribute("Name"));
+                    _approvedLicenseList.Add(_LicenseNode.GetAttribute("Name"));
                 }
 
             }
 
             //ApprovedModuleList Group
-            _CompanyNameListGroup = (XmlElement)root.SelectSingleNode("ApprovedModuleList");
-            if (_CompanyNameListGroup != null)
+            _ListGroup = (XmlElement)root.SelectSingleNode("ApprovedModuleList");
+            if (_ListGroup != null)
             {
-                foreach (XmlElement _CompanyNameNode in _CompanyNameListGroup.SelectNodes("Module"))
+                foreach (XmlElement _ModuleNode in _ListGroup.SelectNodes("Module"))
                 {
-                    RevokedKeys.Add(_CompanyNameNode.GetAttribute("Name"));
+                    RevokedKeys.Add(_ModuleNode.GetAttribute("Name"));
                 }
             }
         }
