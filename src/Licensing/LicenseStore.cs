@@ -114,7 +114,7 @@ namespace Licensing
             if (_LicenseNumber.Length == 0) return;
             if (_approvedLicenseList.Contains(_LicenseNumber))
             {
-                bool ret = _approvedLicenseList.Remove(_LicenseNumber);
+                _approvedLicenseList.Remove(_LicenseNumber);
                 Save();
             }
         }
@@ -181,7 +181,7 @@ namespace Licensing
         {
             XmlDocument doc = new XmlDocument();
             XmlElement root = doc.CreateElement("ApplicationConfig");
-            XmlNode rootNode = doc.AppendChild(root);
+            doc.AppendChild(root);
 
             root.SetAttribute("UserName", _SerialNumber);
             // Note is stored under the attribute name UniqueID.
@@ -200,7 +200,7 @@ namespace Licensing
             {
                 nodeElement = doc.CreateElement("CompanyName");
 
-                XmlNode _CompanyNameNode = _CompanyNameListGroup.AppendChild(nodeElement);
+                _CompanyNameListGroup.AppendChild(nodeElement);
 
                 nodeElement.SetAttribute("Name", companyName);
                 nodeElement.SetAttribute("SerialNumber", StoredValues[companyName]);
@@ -214,7 +214,7 @@ namespace Licensing
             {
                 nodeElement = doc.CreateElement("License");
 
-                XmlNode _ApprovedLicenseNode = _ApprovedLicenseListGroup.AppendChild(nodeElement);
+                _ApprovedLicenseListGroup.AppendChild(nodeElement);
 
                 nodeElement.SetAttribute("Name", licenseNumber);
             }
@@ -229,7 +229,7 @@ namespace Licensing
             {
                 nodeElement = doc.CreateElement("Module");
 
-                XmlNode _ApprovedModuleNode = _ApprovedModuleListGroup.AppendChild(nodeElement);
+                _ApprovedModuleListGroup.AppendChild(nodeElement);
 
                 nodeElement.SetAttribute("Name", revokedKey);
             }
@@ -257,7 +257,7 @@ namespace Licensing
             this._LicenseEdition = root.GetAttribute("Mod1");
 
             //CompanyNameList Group
-            XmlElement _ListGroup = (XmlElement)root.SelectSingleNode("CompanyNameList");
+            XmlNode _ListGroup = root.SelectSingleNode("CompanyNameList");
             if (_ListGroup != null)
             {
                 foreach (XmlElement _CompanyNameNode in _ListGroup.SelectNodes("CompanyName"))
@@ -269,7 +269,7 @@ namespace Licensing
             }
 
             //ApprovedLicenseList Group
-            _ListGroup = (XmlElement)root.SelectSingleNode("ApprovedLicenseList");
+            _ListGroup = root.SelectSingleNode("ApprovedLicenseList");
             if (_ListGroup != null)
             {
                 foreach (XmlElement _LicenseNode in _ListGroup.SelectNodes("License"))
@@ -281,7 +281,7 @@ namespace Licensing
             }
 
             //ApprovedModuleList Group
-            _ListGroup = (XmlElement)root.SelectSingleNode("ApprovedModuleList");
+            _ListGroup = root.SelectSingleNode("ApprovedModuleList");
             if (_ListGroup != null)
             {
                 foreach (XmlElement _ModuleNode in _ListGroup.SelectNodes("Module"))
@@ -314,7 +314,7 @@ namespace Licensing
                     {
                         // Creation errors are swallowed; the Exists check below decides the
                         // outcome.
-                        DirectoryInfo lmDirectoryInfo = Directory.CreateDirectory(lmPath);
+                        Directory.CreateDirectory(lmPath);
                     }
                     catch
                     {
