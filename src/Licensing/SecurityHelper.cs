@@ -27,7 +27,7 @@ namespace Licensing
         /// <summary>
         /// Removes any dashes, then puts a dash between each group of piGroupLength characters.
         /// </summary>
-        internal static string removeDash(string piText, int piGroupLength)
+        internal static string GroupWithDashes(string piText, int piGroupLength)
         {
             string lmText = piText.Replace("-", "");
             StringBuilder lmResult = new StringBuilder();

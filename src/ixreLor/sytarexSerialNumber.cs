@@ -42,9 +42,9 @@ namespace ixreLor
         /// </summary>
         internal string BuildSerialNumber(string piProductKey)
         {
-            string lmProductKey = Guid.NewGuid().ToString().Replace("-", "");
-            string sn = piProductKey + SecurityHelper.GenerateStringMD5(lmProductKey);
-            sn = SecurityHelper.removeDash(sn.Substring(0, 20).ToUpper(), 5);
+            string lmGuidText = Guid.NewGuid().ToString().Replace("-", "");
+            string sn = piProductKey + SecurityHelper.GenerateStringMD5(lmGuidText);
+            sn = SecurityHelper.GroupWithDashes(sn.Substring(0, 20).ToUpper(), 5);
             return sn;
         }
 
